@@ -179,7 +179,7 @@ namespace WindowsFormsApplication1
         {
             try
             {
-                string sFullBase = Path.GetFullPath(sBaseFolder).TrimEnd('\\', '/') + "\\";
+                string sFullBase = Path.GetFullPath(sBaseFolder).TrimEnd('\\', '/') + Path.DirectorySeparatorChar;
                 string sFullPath = Path.GetFullPath(sPath);
                 return sFullPath.StartsWith(sFullBase, StringComparison.OrdinalIgnoreCase);
             }
@@ -821,9 +821,9 @@ namespace WindowsFormsApplication1
                 string sGuidPointer = sFormName + "-" + columnName;
                 if (sIsPrimaryRecordIdent == true)
                 {
-                    SetSetting(sFormName + "-ParentField", columnName, Path.ChangeExtension(sJFLOutBoxFile, ".TXT"));
+                    SetSetting(sFormName + "-ParentField", columnName, Path.ChangeExtension(sJFLOutBoxFile, ".txt"));
                 }
-                SetSetting(sGuidPointer, sGuid, Path.ChangeExtension(sJFLOutBoxFile, ".TXT"));
+                SetSetting(sGuidPointer, sGuid, Path.ChangeExtension(sJFLOutBoxFile, ".txt"));
 
 
             }
@@ -1096,7 +1096,7 @@ namespace WindowsFormsApplication1
                 string sCLASS = ExtractJSONfield("_CLASS", sCL);
 
                 string idfull = "rccobjectguid";
-                idfull = GetSetting(sCLASS + "-ParentField", Path.ChangeExtension(sOriginalJFl, ".TXT"));
+                idfull = GetSetting(sCLASS + "-ParentField", Path.ChangeExtension(sOriginalJFl, ".txt"));
 
                 string insertfkfull = ExtractJSONfield(idfull, sCL);
                 //new record
@@ -1466,6 +1466,7 @@ namespace WindowsFormsApplication1
             timer1.Enabled = false;
 
             _sLogFilePath = GetMyDaldarixFolder() + "\\Logs";
+            System.IO.Directory.CreateDirectory(_sLogFilePath);
 
             AddLog("AppStarted");
             string[] args = Environment.GetCommandLineArgs();

@@ -15,7 +15,7 @@ namespace System.Data.OleDb
     }
 
     [SqliteFunction(Name = "GETDATE", Arguments = 0, FuncType = FunctionType.Scalar)]
-    public class GetDateFunction : SqliteFunction
+    internal class GetDateFunction : SqliteFunction
     {
         public override object Invoke(object[] args)
         {

@@ -27,6 +27,11 @@ namespace System.Data.OleDb
     {
         internal SqliteConnection Sqlite;
 
+        static OleDbConnection()
+        {
+            SqliteFunction.RegisterFunction(typeof(GetDateFunction));
+        }
+
         public OleDbConnection(string connectionString)
         {
             string folder = "", database = "";
@@ -41,7 +46,6 @@ namespace System.Data.OleDb
                 else if (key == "initial catalog" || key == "database")
                     database = pair[1].Trim();
             }
-            SqliteFunction.RegisterFunction(typeof(GetDateFunction));
             Sqlite = new SqliteConnection("Data Source=" + Path.Combine(folder, database + ".db") + ";FailIfMissing=True");
         }
 

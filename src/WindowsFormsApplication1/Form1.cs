@@ -125,6 +125,7 @@ namespace WindowsFormsApplication1
                 sFolder = dr["DPRDeviceLocalFolder"].ToString();
                 sUsername = dr["DPRTargetUserName"].ToString();  
             }
+            dr.Close();
             return sUsername + "/" + sFolder;
         }
 
@@ -274,10 +275,11 @@ namespace WindowsFormsApplication1
 
                         OleDbCommand cmd1 = new OleDbCommand(cmama, _cn);
                         cmd1.Parameters.AddWithValue("?", sJobDesc);
-                        OleDbDataReader dr1 = cmd1.ExecuteReader();
+                        cmd1.ExecuteNonQuery();
 
                 }
             }
+            dr.Close();
             AddLog("AssignComplete");
         }
 
@@ -351,6 +353,7 @@ namespace WindowsFormsApplication1
                 DisplaStyles.Add(dr["DLDObjectDisplayStyle"].ToString());
                 DisplayColors.Add(dr["DLDObjectDisplayColor"].ToString());
             }
+            dr.Close();
             RetrieveFormDefines(LayerItemIDs, sJFLName, Geomtypes, DisplaStyles, DisplayColors, sJFLOutBoxFile, PackageGuid.ToString());
 
         }
@@ -428,6 +431,7 @@ namespace WindowsFormsApplication1
                                     sFormGuid1.Add(dr1["DFDFormAutoGuid"].ToString());
                                 
                             }
+                            dr1.Close();
                             if (sLayerClass != "")
                             {
                                 // write to jfl file
@@ -440,6 +444,7 @@ namespace WindowsFormsApplication1
                         sNestedForm.Clear();
                    
                 }
+                dr.Close();
 
             }
 
@@ -516,7 +521,9 @@ namespace WindowsFormsApplication1
                         sData = sData.Replace(" (", "(");
                         if (sData.Contains("LINESTRING"))
                         {
-                            sJFLLine = sJFLLine.Replace(ExtractJSONfield("_STYLE", sJFLLine), sLineStyling);
+                            sStyling = sLineStyling;
+                            if (currentID == lastID)
+                                sJFLLine = sJFLLine.Replace(ExtractJSONfield("_STYLE", sJFLLine), sLineStyling);
                         }
                         break;
                     case "Integer":
@@ -565,12 +572,12 @@ namespace WindowsFormsApplication1
                         AddToJFLFile(sJFLLine, sJFLOutboxFile);
                     }
                     sJFLLine = MakeJSNPair("_FOID", currentID.ToString()) + "," + MakeJSNPair("_CLASS", sClassName) + "," +  MakeJSNPair("_STYLE", sStyling) + ",";
-                    if (sIDField == "assetclass" || sIDField == "roomsrccompid")
-                        sJFLLine += MakeJSNPair(sIDField, sData) + ",";
+                    sJFLLine += MakeJSNPair(sIDField, sData) + ",";
                 }
                 lastID = currentID;
 
             }
+            dr.Close();
             if (sJFLLine != "")
             {
                 AddToJFLFile(sJFLLine, sJFLOutboxFile);
@@ -604,6 +611,8 @@ namespace WindowsFormsApplication1
 
         private void BuildForm(string sSchemaAttributeDefnsScripts, string sFormName, string sType, string sColor, string sStyle, string sJFLOutBoxFile, List<string> sChildFeatures, string sParentForm,string sPackageGuid)
         {
+            if (sFormName == "")
+                return;
             OleDbCommand cmd = new OleDbCommand(sSchemaAttributeDefnsScripts, _cn);
             OleDbDataReader dr = cmd.ExecuteReader();
 
@@ -619,7 +628,7 @@ namespace WindowsFormsApplication1
             }
            
 
-            if (sChildFeatures.Count == 0)
+            if (sParentForm != "")
             {
                 bIsChild = true;
             }
@@ -684,7 +693,7 @@ namespace WindowsFormsApplication1
                     }
                     else
                     {
-                        previewize = sFeatureStyling.Remove(sFeatureStyling.Length - 2) + "," + sFeatureStyling.Replace(MakeJSNPair("Preview", sValue), MakeJSNPair("Preview", sValue + "," + columnName) + "," + MakeJSNPair("MapAnno", "1"));
+                        previewize = sFeatureStyling.Remove(sFeatureStyling.Length - 2).Replace(MakeJSNPair("Preview", sValue), MakeJSNPair("Preview", sValue + "," + columnName));
                         previewize = previewize + "},";
                         sFormLine = sFormLine.Replace(sFeatureStyling, previewize);
                         sFeatureStyling = previewize;
@@ -698,6 +707,7 @@ namespace WindowsFormsApplication1
                     {
                         string previewize = sFeatureStyling.Replace(MakeJSNPair("Preview", sValue), MakeJSNPair("Preview", sValue + "," + columnName));
                         sFormLine = sFormLine.Replace(sFeatureStyling, previewize);
+                        sFeatureStyling = previewize;
                     }
                 }
 
@@ -827,6 +837,7 @@ namespace WindowsFormsApplication1
 
 
             }
+            dr.Close();
             sFormLine = sFormLine + Environment.NewLine + "]";
             string FormFile = GetMyDaldarixFormsFolder() + "\\" + sFormName + ".JSN";
             DeleteFile(FormFile);
@@ -865,6 +876,7 @@ namespace WindowsFormsApplication1
                 sReturn = sReturn + sValue + "|" + sCapton + ",";
 
             }
+            dr.Close();
 			return sReturn.TrimEnd(new char[] { ',' });
         }
 
@@ -1151,7 +1163,7 @@ namespace WindowsFormsApplication1
                             if (sValue1 != sValue2)
                             {
                                 Console.WriteLine(sNotFOID[i] + " : " + sValue2 + "(" + sValue1 + ")");
-                                if (sNotFOID[i] == "_GEOM") { sNotFOID[i] = "assetgps"; }
+                                if (sNotFOID[i] == "_GEOM") { sNotFOID[i] = sCLASS.IndexOf("Condition", StringComparison.OrdinalIgnoreCase) >= 0 ? "conditiongps" : "assetgps"; }
                                 if (sNotFOID[i].StartsWith("_"))
                                     continue;
                                 CreateReturnsTable(sFind, insertfkfull, sNotFOID[i], sValue2, sEditDate, sOriginalJFl, sCLASS, iUpdate, sFolderName);
@@ -1214,6 +1226,7 @@ namespace WindowsFormsApplication1
                 {
                     sParamGuid = drpr2["DCDParameterGUID"].ToString();
                 }
+                drpr2.Close();
             }
             if (sFieldType == "DDRValueDate")
             {
@@ -1384,6 +1397,7 @@ namespace WindowsFormsApplication1
                 {
                     sDataType = dr["DCDParameterDataType"].ToString();
                 }
+                dr.Close();
                 switch (sDataType)
                 {
                     case "Float":

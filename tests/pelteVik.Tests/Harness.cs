@@ -13,6 +13,7 @@ namespace pelteVik.Tests
         public const string Job = "Fence Survey~10000000-0000-0000-0000-000000000001";
         public const string RecordA = "70000000-0000-0000-0000-00000000000a";
         public const string RecordB = "70000000-0000-0000-0000-00000000000b";
+        public const string Gate = "70000000-0000-0000-0000-00000000000c";
         public readonly string Root, Home, DesktopData, Photos;
 
         public Harness()

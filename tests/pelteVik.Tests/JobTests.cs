@@ -19,7 +19,7 @@ namespace pelteVik.Tests
             Assert.Equal(4, jfl.Length);
             Assert.Contains("Fence-Name:\"40000000-0000-0000-0000-000000000002\",", File.ReadAllText(h.Outbox(".txt")));
             Assert.Equal(2, Directory.GetFiles(h.Data("Outbox", "surveyor")).Length);
-            foreach (string form in new[] { "Fence", "Post", "Gate" })
+            foreach (string form in new[] { "Fence", "Post", "GateCondition" })
                 Assert.True(File.Exists(Path.Combine(h.DesktopData, "..", "Forms", form + ".JSN")), form);
 
             string[] extracted = h.Sqlite("SELECT DPRDateExtracted FROM mgisDevicePackageDefns ORDER BY DPRItemAutoGUID;").Split('\n');

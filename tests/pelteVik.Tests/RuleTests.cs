@@ -18,7 +18,7 @@ namespace pelteVik.Tests
 
             Assert.Equal(new[]
             {
-                "{FeatureType:\"Point\",FeatureStyling:\"255,2,1\",FeatureShortName:\"F\",ChildFeatures:\"Post\",Preview:\"Name,Material\",MapAnno:\"1\"},",
+                "{FeatureType:\"Point\",FeatureStyling:\"255,2,1\",FeatureShortName:\"F\",ChildFeatures:\"Post\",Preview:\"Name,Material,Height\",MapAnno:\"1\"},",
                 "[",
                 "{FieldName:\"Name\",FieldDesc:\"Name\",FieldType:\"Text\",FieldLength:\"512\",Mandatory:\"True\",Default:\"!FOID\"},",
                 "{FieldName:\"Material\",FieldDesc:\"Material\",FieldType:\"List\",ListEntries:\"1|Timber,2|Wire\"},",
@@ -43,6 +43,8 @@ namespace pelteVik.Tests
                 "{FieldName:\"Rails\",FieldDesc:\"Rails\",FieldType:\"Numeric\",FieldLength:\"8\",FieldDecimals:\"0\"},",
                 "]",
             }, File.ReadAllLines(Path.Combine(forms, "Post.JSN")));
+            Assert.Equal("{FeatureType:\"Linear\",FeatureStyling:\"65280,7\",FeatureShortName:\"G\",ChildFeatures:\"\"},",
+                File.ReadLines(Path.Combine(forms, "GateCondition.JSN")).First());
             string data = File.ReadAllText(h.Outbox(".txt"));
             Assert.Contains("Fence-assetgps:\"40000000-0000-0000-0000-000000000013\",", data);
             Assert.Contains("Post-ParentField:\"ParentFence\",", data);
@@ -55,14 +57,14 @@ namespace pelteVik.Tests
             h.Run("Settings.TXT");
 
             string[] jfl = h.Jfl();
-            Assert.EndsWith(",FeatureList:\"Fence+Gate\"},", jfl[0]);
+            Assert.EndsWith(",FeatureList:\"Fence+GateCondition\"},", jfl[0]);
             Assert.Equal(new[]
             {
                 "{_FOID:\"" + RecordA + "\",_CLASS:\"Fence\",_STYLE:\"255,2,1\",assetclass:\"Fence\",Name:\"North\",Material:\"2|Wire\",Site:\"Yard\"," +
                 "Count:\"4\",Owner:\"90000000-0000-0000-0000-000000000001\",Height:\"12.5\",Width:\"1.5\",Depth:\"0.25\",Notes:\"old note\",Built:\"\"," +
                 "_GEOM:\"POINT(175.7 -37.8)\"},",
-                "{_FOID:\"" + RecordB + "\",_CLASS:\"Fence\",_STYLE:\"255,2,1\",assetclass:\"Fence\",Name:\"South\"},",
-                "{_FOID:\"70000000-0000-0000-0000-00000000000c\",_CLASS:\"Gate\",_STYLE:\"65280,7\",assetclass:\"Gate\",Label:\"Main\",_GEOM:\"LINESTRING(1 2, 3 4)\"},",
+                "{_FOID:\"" + RecordB + "\",_CLASS:\"Fence\",_STYLE:\"255,2,1\",Name:\"South\",assetclass:\"Fence\"},",
+                "{_FOID:\"" + Gate + "\",_CLASS:\"GateCondition\",_STYLE:\"65280,7\",assetclass:\"Gate\",Label:\"Main\",_GEOM:\"LINESTRING(1 2, 3 4)\"},",
             }, jfl.Skip(1));
         }
 
@@ -75,7 +77,8 @@ namespace pelteVik.Tests
 
             h.Import(jfl[0], jfl[1].Replace("_STYLE:\"255,2,1\",", "_STYLE:\"255,2,1\",_EDITTED:\"2026-12-14 10:00:00\",")
                 .Replace("Width:\"1.5\"", "Width:\"2.5\"").Replace("Depth:\"0.25\"", "Depth:\"\"")
-                .Replace("old note", "new note").Replace("Built:\"\"", "Built:\"2026-12-01\""));
+                .Replace("old note", "new note").Replace("Built:\"\"", "Built:\"2026-12-01\""),
+                jfl[3].Replace("3 4)", "5 6)"));
 
             string a = "|Fence Survey|Fence|", parentA = "|" + RecordA + "|" + RecordA + "|";
             Assert.Equal(new[]
@@ -84,6 +87,7 @@ namespace pelteVik.Tests
                 "U" + a + "Depth" + parentA + "NULL|surveyor",
                 "U" + a + "Notes" + parentA + "Long:new note|surveyor",
                 "U" + a + "Built" + parentA + "Text:2026-12-01|surveyor",
+                "U|Fence Survey|GateCondition|conditiongps|" + Gate + "|" + Gate + "|Coord:LINESTRING(1 2, 5 6)|surveyor",
             }, h.Returns());
         }
 

@@ -1048,7 +1048,7 @@ namespace WindowsFormsApplication1
 
             strSetting = strSetting + ":";
 
-            int pos = stemp.IndexOf(strSetting);
+            int pos = (PELRITONewLine() + stemp).IndexOf(PELRITONewLine() + strSetting);
             if (pos > -1)
             {
                 int posEnd = stemp.IndexOf(PELRITONewLine(), pos + 1);

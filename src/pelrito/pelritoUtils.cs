@@ -26,15 +26,16 @@ namespace pelrito
 
             strSetting = strSetting + ":";
 
-            int iindx = strSettingText.IndexOf(strSetting);
+            // The key is looked for at the start of a line, so a key that ends another key's name
+            // finds its own entry.
+            int iindx = (Environment.NewLine + strSettingText).IndexOf(Environment.NewLine + strSetting);
             if (iindx > -1)
             {
-                // The old entry is cut from its key up to and including the two characters of the
-                // line break that ends it, so the fresh copy appended below replaces it rather
-                // than duplicating it.
+                // The old entry is cut from its key up to and including the line break that ends
+                // it, so the fresh copy appended below replaces it rather than duplicating it.
                 int iCrLf = strSettingText.IndexOf(Environment.NewLine, iindx + 1);
                 if (iCrLf > -1)
-                    strSettingText = strSettingText.Substring(0, iindx) + strSettingText.Substring(iCrLf + 2);
+                    strSettingText = strSettingText.Substring(0, iindx) + strSettingText.Substring(iCrLf + Environment.NewLine.Length);
             }
 
             // Trailing line breaks are stripped before appending so repeated saves do not pile up
@@ -151,6 +152,7 @@ namespace pelrito
             DialogResult result = inputBox.ShowDialog();
             // The text is copied back even on Cancel, so callers must check the returned result.
             input = textBox.Text;
+            inputBox.Dispose();
             return result;
         }
 
@@ -259,7 +261,7 @@ namespace pelrito
             string s = Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().GetModules()[0].FullyQualifiedName);
             // Trailing backslashes are trimmed so callers can append "\\name" without doubling the
             // separator.
-            s = s.Trim(new char[] { '\\' });
+            s = s.TrimEnd(new char[] { '\\' });
             return s;
         }
 
@@ -574,11 +576,13 @@ namespace pelrito
 
             try
             {
-                System.Diagnostics.Process process = System.Diagnostics.Process.Start(psi);
-                if (bWait)
+                using (System.Diagnostics.Process process = System.Diagnostics.Process.Start(psi))
                 {
-                    // This blocks the calling thread, including the UI, until the program exits.
-                    process.WaitForExit();
+                    if (bWait)
+                    {
+                        // This blocks the calling thread, including the UI, until the program exits.
+                        process.WaitForExit();
+                    }
                 }
             }
             catch (Exception)

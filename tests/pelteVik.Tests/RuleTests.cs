@@ -105,6 +105,7 @@ namespace pelteVik.Tests
             Form1.SetSetting("Fence", "old", file);
             Form1.SetSetting("Fence-Name", "n", file);
             Form1.SetSetting("Fence", "new", file);
+            Form1.SetSetting("Name", "x", file);
             Assert.Equal(1, File.ReadAllText(file).Split(new[] { "Fence:" }, StringSplitOptions.None).Length - 1);
             Assert.Equal("new", Form1.GetSetting("Fence", file));
             Assert.Equal("n", Form1.GetSetting("Fence-Name", file));

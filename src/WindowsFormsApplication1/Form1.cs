@@ -141,7 +141,7 @@ namespace WindowsFormsApplication1
                 foreach (string sFieldName in FieldNames)
                 {
                     string sField = pelritoUtils.ExtractJSONfield(sFieldName, sLines[i]);
-                    string sData1 = "";
+                    string sPhotoFile = "";
                     string sTo = toPath;
                     if (sField.Contains(".JPG"))
                     {
@@ -151,22 +151,22 @@ namespace WindowsFormsApplication1
                             string[] sPhotoFields = sField.Split(';');
                             foreach (string sSplitField in sPhotoFields)
                             {
-                                string sSplitField1 = sSplitField.Trim(' ');
-                                sData1 = fromPath + "\\" + sSplitField1;
+                                string sPhotoName = sSplitField.Trim(' ');
+                                sPhotoFile = fromPath + "\\" + sPhotoName;
 
-                                if (IsInsideFolder(fromPath, sData1))
+                                if (IsInsideFolder(fromPath, sPhotoFile))
                                 {
-                                    pelritoUtils.MoveFile(sData1, sTo);
+                                    pelritoUtils.MoveFile(sPhotoFile, sTo);
                                 }
                             }
 
                         }
                         else
                         {
-                            sData1 = fromPath + "\\" + sField;
-                            if (IsInsideFolder(fromPath, sData1))
+                            sPhotoFile = fromPath + "\\" + sField;
+                            if (IsInsideFolder(fromPath, sPhotoFile))
                             {
-                                pelritoUtils.MoveFile(sData1, sTo);
+                                pelritoUtils.MoveFile(sPhotoFile, sTo);
                             }
                         }
 
@@ -271,9 +271,9 @@ namespace WindowsFormsApplication1
                         RetriveLayerRecord(sPackageItemGuid, sJFL,  OutboxFile);
                     
 
-                        string cmama = "UPDATE [dbo].[mgisDevicePackageDefns] SET[DPRDateExtracted] = GETDATE() WHERE DPRSurveyClass = ?";
+                        string sUpdate = "UPDATE [dbo].[mgisDevicePackageDefns] SET[DPRDateExtracted] = GETDATE() WHERE DPRSurveyClass = ?";
 
-                        OleDbCommand cmd1 = new OleDbCommand(cmama, _cn);
+                        OleDbCommand cmd1 = new OleDbCommand(sUpdate, _cn);
                         cmd1.Parameters.AddWithValue("?", sJobDesc);
                         cmd1.ExecuteNonQuery();
 
@@ -380,7 +380,7 @@ namespace WindowsFormsApplication1
                     string sLayerClass = dr["DFDLayerClass"].ToString();
                     string sSchemaSourceData = dr["DFDSchemaSourceData"].ToString();
                     string sSchemaAttributeDefnsScripts = dr["DFDSchemaAttributeDefns"].ToString();
-                    string sParentFormGuid = dr["DFDParentLayerGUID"].ToString();
+                    string sLayerGuid = dr["DFDParentLayerGUID"].ToString();
                     string sFormGuid = dr["DFDFormAutoGuid"].ToString();
                     string sFormIsPrimary = dr["DFDFormIsPrimary"].ToString();
 
@@ -390,7 +390,7 @@ namespace WindowsFormsApplication1
                     //find any nested forms for the parentguid
                     string sql1 = "SELECT* FROM mgisLayerFormDefns WHERE DFDParentLayerGuid = ? AND DFDFormIsPrimary = 0";
                     OleDbCommand cmd1 = new OleDbCommand(sql1, _cn);
-                    cmd1.Parameters.AddWithValue("?", sParentFormGuid);
+                    cmd1.Parameters.AddWithValue("?", sLayerGuid);
                     OleDbDataReader dr1 = cmd1.ExecuteReader();
                     while (dr1.Read())
                     {
@@ -418,7 +418,7 @@ namespace WindowsFormsApplication1
                             List<string> sNestedFormLayers = new List<string>();
 
                             cmd1 = new OleDbCommand(sql1, _cn);
-                            cmd1.Parameters.AddWithValue("?", sParentFormGuid);
+                            cmd1.Parameters.AddWithValue("?", sLayerGuid);
                             dr1 = cmd1.ExecuteReader();
                             List<string> sSchemaSourceData1 = new List<string>();
                             List<string> sSchemaAttributeDefnsScripts1 = new List<string>();
@@ -619,7 +619,7 @@ namespace WindowsFormsApplication1
             bool bIsChild = false;
             string sFormLine = "";
             string sFeatureStyling = "";
-            string sGeomStyle = "";
+            string sChildFeatureList = "";
             string sStyling = sColor + "," + StyleSymbolNumber(sStyle) + ",1";
             if (String.Equals("Polyline", sType, StringComparison.OrdinalIgnoreCase))
             {
@@ -636,9 +636,9 @@ namespace WindowsFormsApplication1
             {
                 foreach (string sForm in sChildFeatures)
                 {
-                    sGeomStyle += sForm + ",";
+                    sChildFeatureList += sForm + ",";
                 }
-                sGeomStyle = sGeomStyle.TrimEnd(new char[] { ',' });
+                sChildFeatureList = sChildFeatureList.TrimEnd(new char[] { ',' });
             }
 
             if (bIsChild)
@@ -648,7 +648,7 @@ namespace WindowsFormsApplication1
             }
             else
             {
-                sFeatureStyling = "{" + MakeJSNPair("FeatureType", sType) + "," + MakeJSNPair("FeatureStyling", sStyling) + "," + MakeJSNPair("FeatureShortName", sFormName.Substring(0, 1)) + "," + MakeJSNPair("ChildFeatures", sGeomStyle);
+                sFeatureStyling = "{" + MakeJSNPair("FeatureType", sType) + "," + MakeJSNPair("FeatureStyling", sStyling) + "," + MakeJSNPair("FeatureShortName", sFormName.Substring(0, 1)) + "," + MakeJSNPair("ChildFeatures", sChildFeatureList);
 
             }
             sFeatureStyling = sFeatureStyling + "}," ;
@@ -660,9 +660,9 @@ namespace WindowsFormsApplication1
                 string sColumnCaption = dr["DCDColumnCaption"].ToString();
                 string sColumnDataType = dr["DCDParameterDataType"].ToString();
                 string sGuid = dr["DCDParameterGUID"].ToString();
-                string iMaxLength = dr["DCDTextMaxLength"].ToString();
+                string sMaxLength = dr["DCDTextMaxLength"].ToString();
                 string sIsPrimaryValue = dr["DCDValueIsPrimary"].ToString();
-                bool sIsPrimaryRecordIdent = Convert.ToBoolean(dr["IsPrimaryRecordIdentifier"].ToString());
+                bool bIsPrimaryRecordIdent = Convert.ToBoolean(dr["IsPrimaryRecordIdentifier"].ToString());
                 string sIsMendatory = dr["DCDValueIsMandatory"].ToString();
                 string sIsReadonly = dr["DCDValueIsReadOnly"].ToString();
                 string sIsRepeated = "";
@@ -683,20 +683,20 @@ namespace WindowsFormsApplication1
                 if (sIsPrimaryValue == "True" || sIsPrimaryValue == "1")
                 {
                     string sValue = pelritoUtils.ExtractJSONfield("Preview", sFeatureStyling);
-                    string previewize;
+                    string sPreviewStyling;
                     if (sValue == "")
                     {
-                        previewize = sFeatureStyling.Remove(sFeatureStyling.Length - 2) + "," + MakeJSNPair("Preview", columnName) + "," + MakeJSNPair("MapAnno", "1");
-                        previewize = previewize + "},";
-                        sFormLine = sFormLine.Replace(sFeatureStyling, previewize);
-                        sFeatureStyling = previewize;
+                        sPreviewStyling = sFeatureStyling.Remove(sFeatureStyling.Length - 2) + "," + MakeJSNPair("Preview", columnName) + "," + MakeJSNPair("MapAnno", "1");
+                        sPreviewStyling = sPreviewStyling + "},";
+                        sFormLine = sFormLine.Replace(sFeatureStyling, sPreviewStyling);
+                        sFeatureStyling = sPreviewStyling;
                     }
                     else
                     {
-                        previewize = sFeatureStyling.Remove(sFeatureStyling.Length - 2).Replace(MakeJSNPair("Preview", sValue), MakeJSNPair("Preview", sValue + "," + columnName));
-                        previewize = previewize + "},";
-                        sFormLine = sFormLine.Replace(sFeatureStyling, previewize);
-                        sFeatureStyling = previewize;
+                        sPreviewStyling = sFeatureStyling.Remove(sFeatureStyling.Length - 2).Replace(MakeJSNPair("Preview", sValue), MakeJSNPair("Preview", sValue + "," + columnName));
+                        sPreviewStyling = sPreviewStyling + "},";
+                        sFormLine = sFormLine.Replace(sFeatureStyling, sPreviewStyling);
+                        sFeatureStyling = sPreviewStyling;
                     }
                 }
                 if (sIsSecondary == "True" || sIsSecondary == "1")
@@ -705,20 +705,20 @@ namespace WindowsFormsApplication1
                     string[] sV = sValue.Split(',');
                     if (sV.Length < 3)
                     {
-                        string previewize = sFeatureStyling.Replace(MakeJSNPair("Preview", sValue), MakeJSNPair("Preview", sValue + "," + columnName));
-                        sFormLine = sFormLine.Replace(sFeatureStyling, previewize);
-                        sFeatureStyling = previewize;
+                        string sPreviewStyling = sFeatureStyling.Replace(MakeJSNPair("Preview", sValue), MakeJSNPair("Preview", sValue + "," + columnName));
+                        sFormLine = sFormLine.Replace(sFeatureStyling, sPreviewStyling);
+                        sFeatureStyling = sPreviewStyling;
                     }
                 }
 
                 string sData = "";
                 if (sColumnDataType == "Text")
                 {
-                    if (iMaxLength == "0")
+                    if (sMaxLength == "0")
                     {
-                        iMaxLength = "512";
+                        sMaxLength = "512";
                     }
-                    sData = "{" + MakeJSNPair("FieldName", columnName) + "," + MakeJSNPair("FieldDesc", sColumnCaption) + "," + MakeJSNPair("FieldType", "Text") + "," + MakeJSNPair("FieldLength", iMaxLength) + "},";
+                    sData = "{" + MakeJSNPair("FieldName", columnName) + "," + MakeJSNPair("FieldDesc", sColumnCaption) + "," + MakeJSNPair("FieldType", "Text") + "," + MakeJSNPair("FieldLength", sMaxLength) + "},";
                 }
                 else if (sColumnDataType == "Longtext" || sColumnDataType == "Textlong")
                 {
@@ -727,11 +727,11 @@ namespace WindowsFormsApplication1
                 }
                 else if (sColumnDataType == "Guid")
                 {
-                    if (sIsPrimaryRecordIdent && bIsChild)
+                    if (bIsPrimaryRecordIdent && bIsChild)
                     {
                         sData = "{" + MakeJSNPair("FieldName", columnName) + "," + MakeJSNPair("FieldDesc", sColumnCaption) + "," + MakeJSNPair("FieldType", "Text") + "," + MakeJSNPair("Default", sParentForm + ".TXT") + "," + MakeJSNPair("FieldLength", "42") + "},";
                     }
-                    else if (sIsPrimaryRecordIdent && !bIsChild)
+                    else if (bIsPrimaryRecordIdent && !bIsChild)
                     {
                         //this makes these fields disappear
                         sData = "";
@@ -794,11 +794,11 @@ namespace WindowsFormsApplication1
                 }
                 else
                 {
-                    if (iMaxLength == "0")
+                    if (sMaxLength == "0")
                     {
-                        iMaxLength = "512";
+                        sMaxLength = "512";
                     }
-                    sData = "{" + MakeJSNPair("FieldName", columnName) + "," + MakeJSNPair("FieldDesc", sColumnCaption) + "," + MakeJSNPair("FieldType", "Text") + "," + MakeJSNPair("FieldLength", iMaxLength) + "},";
+                    sData = "{" + MakeJSNPair("FieldName", columnName) + "," + MakeJSNPair("FieldDesc", sColumnCaption) + "," + MakeJSNPair("FieldType", "Text") + "," + MakeJSNPair("FieldLength", sMaxLength) + "},";
                 }
 
                 //atachs order
@@ -829,7 +829,7 @@ namespace WindowsFormsApplication1
 
                 //write to .txt(formname-fieldname)
                 string sGuidPointer = sFormName + "-" + columnName;
-                if (sIsPrimaryRecordIdent == true)
+                if (bIsPrimaryRecordIdent == true)
                 {
                     SetSetting(sFormName + "-ParentField", columnName, Path.ChangeExtension(sJFLOutBoxFile, ".txt"));
                 }
@@ -1124,9 +1124,9 @@ namespace WindowsFormsApplication1
                     if (sOL == "")
                     {
 
-                        List<string> sNotFOID = ExtractJSONFieldNames(sCL);
+                        List<string> sFieldNames = ExtractJSONFieldNames(sCL);
 
-                        foreach (string sField in sNotFOID)
+                        foreach (string sField in sFieldNames)
                         {
                             string sValue1 = ExtractJSONfield(sField, sCL);
                             iUpdate = 1;
@@ -1153,20 +1153,20 @@ namespace WindowsFormsApplication1
                     else
                     {
 
-                        List<string> sNotFOID = ExtractJSONFieldNames(sCL);
-                        for (int i = 0; i < sNotFOID.Count; i++)
+                        List<string> sFieldNames = ExtractJSONFieldNames(sCL);
+                        for (int i = 0; i < sFieldNames.Count; i++)
                         {
-                            string sValue1 = ExtractJSONfield(sNotFOID[i], sOL);
-                            string sValue2 = ExtractJSONfield(sNotFOID[i], sCL);
+                            string sValue1 = ExtractJSONfield(sFieldNames[i], sOL);
+                            string sValue2 = ExtractJSONfield(sFieldNames[i], sCL);
 
                             iUpdate = 0;
                             if (sValue1 != sValue2)
                             {
-                                Console.WriteLine(sNotFOID[i] + " : " + sValue2 + "(" + sValue1 + ")");
-                                if (sNotFOID[i] == "_GEOM") { sNotFOID[i] = sCLASS.IndexOf("Condition", StringComparison.OrdinalIgnoreCase) >= 0 ? "conditiongps" : "assetgps"; }
-                                if (sNotFOID[i].StartsWith("_"))
+                                Console.WriteLine(sFieldNames[i] + " : " + sValue2 + "(" + sValue1 + ")");
+                                if (sFieldNames[i] == "_GEOM") { sFieldNames[i] = sCLASS.IndexOf("Condition", StringComparison.OrdinalIgnoreCase) >= 0 ? "conditiongps" : "assetgps"; }
+                                if (sFieldNames[i].StartsWith("_"))
                                     continue;
-                                CreateReturnsTable(sFind, insertfkfull, sNotFOID[i], sValue2, sEditDate, sOriginalJFl, sCLASS, iUpdate, sFolderName);
+                                CreateReturnsTable(sFind, insertfkfull, sFieldNames[i], sValue2, sEditDate, sOriginalJFl, sCLASS, iUpdate, sFolderName);
 
                             }
                         }
@@ -1202,12 +1202,12 @@ namespace WindowsFormsApplication1
             //DDRValueGUID,DDRValueInteger,DDRValueText,DDRValueDecimal,DDRValueBLOB,DDRValueTextLong
             //DDRValueDate,DDREditDate,DDREditUser
             //DDRItemAutoGUID
-            string sArrText = System.IO.Path.ChangeExtension(sOriginalJobName, ".txt");
+            string sDataFile = System.IO.Path.ChangeExtension(sOriginalJobName, ".txt");
             string[] sPackGuid = System.IO.Path.GetFileNameWithoutExtension(sOriginalJobName).Split('~');
 
             string sPackageGuid = sPackGuid[1];
-            string sParentFormGuid = GetSetting(sCLASS, sArrText);
-            string sParamGuid = GetSetting(sCLASS + "-" + sFieldName, sArrText);
+            string sParentFormGuid = GetSetting(sCLASS, sDataFile);
+            string sParamGuid = GetSetting(sCLASS + "-" + sFieldName, sDataFile);
             string sFormRecoridGuid = sParentFOID;
             if (sFormRecoridGuid == "")
             {
@@ -1218,8 +1218,8 @@ namespace WindowsFormsApplication1
             string sFieldType = FindFieldType(sCLASS, sFieldName, sParentFormGuid, sParamGuid);
             if (sUpdateAction == "D" && sParamGuid == "")
             {
-                string isDeleteInsert = "SELECT [DCDParameterGUID] FROM [dbo].[mgisFormColumnDefns] WHERE DCDParentFormGuid = ? AND DCDValueIsIdentifier = 1";
-                OleDbCommand cmdp2 = new OleDbCommand(isDeleteInsert, _cn);
+                string sIdentifierSelect = "SELECT [DCDParameterGUID] FROM [dbo].[mgisFormColumnDefns] WHERE DCDParentFormGuid = ? AND DCDValueIsIdentifier = 1";
+                OleDbCommand cmdp2 = new OleDbCommand(sIdentifierSelect, _cn);
                 cmdp2.Parameters.AddWithValue("?", sParentFormGuid);
                 OleDbDataReader drpr2 = cmdp2.ExecuteReader();
                 while (drpr2.Read())

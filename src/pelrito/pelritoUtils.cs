@@ -323,10 +323,10 @@ namespace pelrito
             }
 
             StreamReader sr = new StreamReader(strSettingFile);
-            string stxtSing = sr.ReadToEnd();
+            string strFileContents = sr.ReadToEnd();
             sr.Close();
 
-            return ExtractJSONfield(strSetting, stxtSing);
+            return ExtractJSONfield(strSetting, strFileContents);
         }
 
 
@@ -489,22 +489,22 @@ namespace pelrito
         //----------------
         public static float ToFloat(string sVal)
         {
-            float dVal = 0;
+            float fVal = 0;
             try
             {
                 if (sVal == "")
                 {
                     return 0;
                 }
-                dVal = Convert.ToSingle(sVal);
+                fVal = Convert.ToSingle(sVal);
             }
             catch { }
-            return dVal;
+            return fVal;
         }
         //-----------------
         public static int ToInt(string sVal)
         {
-            int dVal = 0;
+            int iVal = 0;
             try
             {
                 if (sVal == "")
@@ -512,10 +512,10 @@ namespace pelrito
                     return 0;
                 }
                 // Text with a decimal part or out of Int32 range fails to convert and gives 0.
-                dVal = Convert.ToInt32(sVal);
+                iVal = Convert.ToInt32(sVal);
             }
             catch { }
-            return dVal;
+            return iVal;
         }
         //-----------------
 

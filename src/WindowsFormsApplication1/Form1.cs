@@ -208,17 +208,13 @@ namespace WindowsFormsApplication1
         private void OpenDB()
         {
             string connectionstring = "";
-            string server = _sServer;
-            string database = _sDBname;
-            string username = _sUser;
-            string password = _sPassword;
             if (_sUser != "")
             {
-                connectionstring = "Provider=sqloledb;Data Source=" + server + ";MultipleActiveResultSets=True;Initial Catalog=" + database + ";User Id=" + username + ";Password=" + password + ";";
+                connectionstring = "Provider=sqloledb;Data Source=" + _sServer + ";MultipleActiveResultSets=True;Initial Catalog=" + _sDBname + ";User Id=" + _sUser + ";Password=" + _sPassword + ";";
             }
             else
             {
-                connectionstring = "Provider=sqloledb;Server=" + server + ";Database=" + database + ";Integrated Security=SSPI ";
+                connectionstring = "Provider=sqloledb;Server=" + _sServer + ";Database=" + _sDBname + ";Integrated Security=SSPI ";
 
             }
             _cn = new OleDbConnection(connectionstring);
@@ -885,8 +881,7 @@ namespace WindowsFormsApplication1
         {
             string line = "{" + sSingleJFLLine.Trim(new char[] { ',' }) + "}," + Environment.NewLine;
 
-            string sPath = sJFLOutboxFile;
-            System.IO.File.AppendAllText(sPath, line);
+            System.IO.File.AppendAllText(sJFLOutboxFile, line);
 
         }
         public static bool isPC()
@@ -956,11 +951,7 @@ namespace WindowsFormsApplication1
 
         public static string getAppPath()
         {
-            string path = null;
-
-            path = System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location);
-
-            return (path);
+            return System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location);
 
         }
 
@@ -1107,8 +1098,7 @@ namespace WindowsFormsApplication1
                 string sEditDate = ExtractJSONfield("_EDITTED", sCL);
                 string sCLASS = ExtractJSONfield("_CLASS", sCL);
 
-                string idfull = "rccobjectguid";
-                idfull = GetSetting(sCLASS + "-ParentField", Path.ChangeExtension(sOriginalJFl, ".txt"));
+                string idfull = GetSetting(sCLASS + "-ParentField", Path.ChangeExtension(sOriginalJFl, ".txt"));
 
                 string insertfkfull = ExtractJSONfield(idfull, sCL);
                 //new record

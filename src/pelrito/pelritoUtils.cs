@@ -169,7 +169,7 @@ namespace pelrito
         public static double asDegs(double dRads)
         {
             // convert radians into decimal degress
-            double dDegs = (double)dRads * 57.2957795130823209;
+            double dDegs = dRads * 57.2957795130823209;
             // Only one 360 is added or removed, so inputs from -360 to 720 degrees come back
             // within 0 to 360.
             if (dDegs > 360.0)
@@ -291,7 +291,7 @@ namespace pelrito
             sField = "," + sField + ":";
             // Line breaks are removed and a comma is put in front, so the first key also matches
             // as ",KEY:" and every entry runs on one line.
-            sJSON = "," + sJSON.Replace(Environment.NewLine.ToString(), "").Trim(new char[] { '{' });
+            sJSON = "," + sJSON.Replace(Environment.NewLine, "").Trim(new char[] { '{' });
             int iStartIndx = sJSON.IndexOf(sField);
 
             // If the exact-case key is not found, a case-insensitive match is tried.
@@ -651,7 +651,7 @@ namespace pelrito
 
                 // General solution follows
 
-                double dBearRadians = Math.Abs(Math.Atan((double)dDE / (double)dDN)); // always gets first quadrant when abs applied!
+                double dBearRadians = Math.Abs(Math.Atan(dDE / dDN)); // always gets first quadrant when abs applied!
 
 
 

@@ -1045,7 +1045,7 @@ namespace WindowsFormsApplication1
                 int posEnd = stemp.IndexOf(PELRITONewLine(), pos + 1);
                 if (posEnd > -1)
                 {
-                    stemp = stemp.Substring(0, pos) + stemp.Substring(posEnd + 2);
+                    stemp = stemp.Substring(0, pos) + stemp.Substring(posEnd + PELRITONewLine().Length);
                 }
             }
 
